@@ -1,0 +1,6 @@
+namespace DentalClinic.Application.Abstractions;
+
+public interface IRecallSuggestionService
+{
+    RecallSuggestion Suggest(string procedureName, DateTime fromDate);
+}

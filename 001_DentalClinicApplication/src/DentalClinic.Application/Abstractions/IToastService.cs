@@ -1,0 +1,6 @@
+namespace DentalClinic.Application.Abstractions;
+
+public interface IToastService
+{
+    void Show(string message);
+}

@@ -1,0 +1,8 @@
+using DentalClinic.Domain.Enums;
+
+namespace DentalClinic.Application.Abstractions;
+
+public interface IToothHistoryService
+{
+    Task CreateAsync(ToothHistoryEventRequest request, CancellationToken cancellationToken = default);
+}
