@@ -26,7 +26,7 @@ public static class DbSeeder
             db.Users.AddRange(
                 new User { Username = "admin", DisplayName = "System Admin", Role = UserRole.Admin, PasswordHash = PasswordHasher.Hash("admin123") },
                 new User { Username = "doctor", DisplayName = "Demo Doctor", Role = UserRole.Doctor, PasswordHash = PasswordHasher.Hash("doctor123") },
-                new User { Username = "reception", DisplayName = "Reception Desk", Role = UserRole.Receptionist, PasswordHash = PasswordHasher.Hash("reception123") });
+                new User { Username = "reception", DisplayName = "Reception Desk", Role = UserRole.Reception, PasswordHash = PasswordHasher.Hash("reception123") });
         }
 
         if (!await db.Medicines.AnyAsync(cancellationToken))

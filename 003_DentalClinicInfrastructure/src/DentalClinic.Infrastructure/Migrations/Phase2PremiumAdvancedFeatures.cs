@@ -1,9 +1,13 @@
+using DentalClinic.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 #nullable disable
 
 namespace DentalClinic.Infrastructure.Migrations;
 
+[DbContext(typeof(AppDbContext))]
+[Migration("20260612020000_Phase2PremiumAdvancedFeatures")]
 public class Phase2PremiumAdvancedFeatures : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)

@@ -1,9 +1,13 @@
+using DentalClinic.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 #nullable disable
 
 namespace DentalClinic.Infrastructure.Migrations;
 
+[DbContext(typeof(AppDbContext))]
+[Migration("20260612030000_Phase2WorkflowCompletion")]
 public class Phase2WorkflowCompletion : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)

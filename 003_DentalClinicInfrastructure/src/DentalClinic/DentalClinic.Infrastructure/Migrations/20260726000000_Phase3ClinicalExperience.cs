@@ -1,9 +1,13 @@
+using DentalClinic.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 #nullable disable
 
 namespace DentalClinic.Infrastructure.Migrations;
 
+[DbContext(typeof(AppDbContext))]
+[Migration("20260612193000_Phase3ClinicalExperience")]
 public class Phase3ClinicalExperience : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)

@@ -1,9 +1,13 @@
+using DentalClinic.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 #nullable disable
 
 namespace DentalClinic.Infrastructure.Migrations;
 
+[DbContext(typeof(AppDbContext))]
+[Migration("20260613030000_CashboxAndExpenses")]
 public class CashboxAndExpenses : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)

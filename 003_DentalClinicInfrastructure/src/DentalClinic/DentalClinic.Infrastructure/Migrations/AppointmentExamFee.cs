@@ -1,9 +1,13 @@
+using DentalClinic.Infrastructure.Data;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Migrations;
 
 #nullable disable
 
 namespace DentalClinic.Infrastructure.Migrations;
 
+[DbContext(typeof(AppDbContext))]
+[Migration("20260613135000_AppointmentExamFee")]
 public class AppointmentExamFee : Migration
 {
     protected override void Up(MigrationBuilder migrationBuilder)

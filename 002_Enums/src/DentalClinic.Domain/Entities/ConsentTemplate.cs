@@ -1,0 +1,10 @@
+namespace DentalClinic.Domain.Entities;
+
+public sealed class ConsentTemplate
+{
+    public int Id { get; set; }
+    public string Name { get; set; } = "";
+    public string Language { get; set; } = "";
+    public string Body { get; set; } = "";
+    public bool IsSystem { get; set; }
+}

@@ -1,0 +1,12 @@
+namespace DentalClinic.Domain.Entities;
+
+public sealed class PrescriptionPresetItem
+{
+    public int Id { get; set; }
+    public int PrescriptionPresetId { get; set; }
+    public int MedicineId { get; set; }
+    public string Dosage { get; set; } = "";
+    public string Frequency { get; set; } = "";
+    public string Duration { get; set; } = "";
+    public string Notes { get; set; } = "";
+}

@@ -1,0 +1,6 @@
+namespace DentalClinic.Domain.Enums;
+
+public enum AppointmentStatus
+{
+    Completed = 1
+}

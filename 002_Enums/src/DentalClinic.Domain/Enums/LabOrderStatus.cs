@@ -1,0 +1,7 @@
+namespace DentalClinic.Domain.Enums;
+
+public enum LabOrderStatus
+{
+    Pending = 1,
+    Delivered = 2
+}

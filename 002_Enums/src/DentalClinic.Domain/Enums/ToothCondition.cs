@@ -1,0 +1,6 @@
+namespace DentalClinic.Domain.Enums;
+
+public enum ToothCondition
+{
+    Composite = 1
+}
