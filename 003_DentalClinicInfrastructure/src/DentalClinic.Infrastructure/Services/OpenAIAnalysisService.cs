@@ -37,12 +37,13 @@ public sealed class OpenAIAnalysisService : IAIAnalysisService
         var mimeType = Path.GetExtension(request.ImagePath).ToLowerInvariant() == ".png" ? "image/png" : "image/jpeg";
         var image = Convert.ToBase64String(await File.ReadAllBytesAsync(request.ImagePath, cancellationToken));
         var prompt = $"""
-            You assist a dentist who reviews a dental X-ray or intraoral image of the patient {request.PatientName}.
+            You assist a dentist who reviews a dental X-ray or intraoral image. Name possible findings only, never a final diagnosis.
+            Patient: {request.PatientName}
             Clinical notes: {request.Notes}
-            Write in this language: {request.Language}.
-            Answer with one JSON object whose string fields are PossibleObservations, TeethPossiblyAffected,
-            PossibleCariesIndicators, PossibleBoneLossIndicators, PossiblePeriapicalFindings,
-            SuggestedAreasForDentistReview and ConfidenceLevel. Name possible findings only, never a final diagnosis.
+            Language: {request.Language}
+            Answer in that language with one JSON object whose string fields are PossibleObservations, TeethPossiblyAffected,
+            PossibleCariesIndicators, PossibleBoneLossIndicators, PossiblePeriapicalFindings, SuggestedAreasForDentistReview
+            and ConfidenceLevel.
             """;
         var body = new
         {
