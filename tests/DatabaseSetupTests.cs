@@ -27,6 +27,7 @@ public sealed class DatabaseSetupTests
 
         Assert.Equal(AllMigrations, await db.Database.GetAppliedMigrationsAsync());
         Assert.Equal(["admin", "doctor", "reception"], await db.Users.OrderBy(x => x.Username).Select(x => x.Username).ToListAsync());
+        Assert.Equal("Admin", await db.Database.SqlQuery<string>($"SELECT Role AS Value FROM Users WHERE Username = 'admin'").SingleAsync());
         Assert.Equal(3, await db.Medicines.CountAsync());
         Assert.Equal(5, await db.PrescriptionPresets.CountAsync(x => x.Items.Count == 2));
         Assert.Equal(7, await db.NotificationTemplates.CountAsync());
