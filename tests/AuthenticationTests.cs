@@ -25,4 +25,21 @@ public sealed class AuthenticationTests
         await clinic.Db.SaveChangesAsync();
         Assert.Null(await auth.LoginAsync("doctor", "doctor123"));
     }
+
+    [Fact]
+    public async Task SeedAsync_takes_the_first_admin_password_from_the_environment()
+    {
+        Environment.SetEnvironmentVariable("DENTALCLINIC_ADMIN_PASSWORD", "clinic-chosen-secret");
+        try
+        {
+            await using var clinic = await SeededClinic.CreateAsync();
+            var auth = clinic.Get<IAuthenticationService>();
+            Assert.Null(await auth.LoginAsync("admin", "admin123"));
+            Assert.NotNull(await auth.LoginAsync("admin", "clinic-chosen-secret"));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("DENTALCLINIC_ADMIN_PASSWORD", null);
+        }
+    }
 }

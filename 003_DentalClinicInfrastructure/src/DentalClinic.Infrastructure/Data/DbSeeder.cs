@@ -24,9 +24,9 @@ public static class DbSeeder
         if (!await db.Users.AnyAsync(cancellationToken))
         {
             db.Users.AddRange(
-                new User { Username = "admin", DisplayName = "System Admin", Role = UserRole.Admin, PasswordHash = PasswordHasher.Hash("admin123") },
-                new User { Username = "doctor", DisplayName = "Demo Doctor", Role = UserRole.Doctor, PasswordHash = PasswordHasher.Hash("doctor123") },
-                new User { Username = "reception", DisplayName = "Reception Desk", Role = UserRole.Reception, PasswordHash = PasswordHasher.Hash("reception123") });
+                new User { Username = "admin", DisplayName = "System Admin", Role = UserRole.Admin, PasswordHash = PasswordHasher.Hash(Environment.GetEnvironmentVariable("DENTALCLINIC_ADMIN_PASSWORD") ?? "admin123") },
+                new User { Username = "doctor", DisplayName = "Demo Doctor", Role = UserRole.Doctor, PasswordHash = PasswordHasher.Hash(Environment.GetEnvironmentVariable("DENTALCLINIC_DOCTOR_PASSWORD") ?? "doctor123") },
+                new User { Username = "reception", DisplayName = "Reception Desk", Role = UserRole.Reception, PasswordHash = PasswordHasher.Hash(Environment.GetEnvironmentVariable("DENTALCLINIC_RECEPTION_PASSWORD") ?? "reception123") });
         }
 
         if (!await db.Medicines.AnyAsync(cancellationToken))
