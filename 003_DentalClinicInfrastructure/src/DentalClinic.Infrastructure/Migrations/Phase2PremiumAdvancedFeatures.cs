@@ -185,6 +185,25 @@ DROP TABLE IF EXISTS PrescriptionPresetItems;
 DROP TABLE IF EXISTS PrescriptionPresets;
 DROP TABLE IF EXISTS DoctorFavoriteMedicines;
 DROP TABLE IF EXISTS PrescriptionTemplateFields;
-DROP TABLE IF EXISTS PrescriptionTemplates;");
+DROP TABLE IF EXISTS PrescriptionTemplates;
+
+ALTER TABLE Prescriptions DROP COLUMN ExportedPdfPath;
+ALTER TABLE Prescriptions DROP COLUMN Diagnosis;
+ALTER TABLE Prescriptions DROP COLUMN TemplateId;
+ALTER TABLE Prescriptions DROP COLUMN SourcePrescriptionId;
+
+ALTER TABLE PatientImages DROP COLUMN CropRegion;
+ALTER TABLE PatientImages DROP COLUMN Rotation;
+ALTER TABLE PatientImages DROP COLUMN Contrast;
+ALTER TABLE PatientImages DROP COLUMN Brightness;
+ALTER TABLE PatientImages DROP COLUMN TreatmentPlanItemId;
+ALTER TABLE PatientImages DROP COLUMN ToothNumber;
+ALTER TABLE PatientImages DROP COLUMN VisitId;
+
+ALTER TABLE AIImageAnalyses DROP COLUMN DoctorFinalNotes;
+ALTER TABLE AIImageAnalyses DROP COLUMN ReviewStatus;
+ALTER TABLE AIImageAnalyses DROP COLUMN ReviewedAt;
+ALTER TABLE AIImageAnalyses DROP COLUMN DoctorId;
+ALTER TABLE AIImageAnalyses DROP COLUMN PatientId;");
     }
 }

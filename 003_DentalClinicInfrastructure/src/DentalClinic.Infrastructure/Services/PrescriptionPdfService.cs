@@ -33,7 +33,7 @@ public sealed class PrescriptionPdfService : IPrescriptionPdfService
         Process.Start(new ProcessStartInfo(pdfPath)
         {
             UseShellExecute = true
-        });
+        })?.Dispose();
 
         return Task.CompletedTask;
     }

@@ -94,6 +94,15 @@ DROP TABLE IF EXISTS BackupHistory;
 DROP TABLE IF EXISTS BackupSettings;
 DROP TABLE IF EXISTS SignedConsentForms;
 DROP TABLE IF EXISTS ConsentTemplates;
+
+ALTER TABLE TreatmentPlanItems DROP COLUMN DoctorNotes;
+ALTER TABLE TreatmentPlanItems DROP COLUMN PatientApproved;
+ALTER TABLE TreatmentPlanItems DROP COLUMN PaidAmount;
+ALTER TABLE TreatmentPlanItems DROP COLUMN ToothNumbers;
+ALTER TABLE TreatmentPlanItems DROP COLUMN StageName;
+
+ALTER TABLE AuditLogs DROP COLUMN NewValue;
+ALTER TABLE AuditLogs DROP COLUMN OldValue;
 """);
     }
 }

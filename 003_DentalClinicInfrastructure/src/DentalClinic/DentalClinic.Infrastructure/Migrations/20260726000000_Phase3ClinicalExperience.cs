@@ -102,6 +102,16 @@ DROP TABLE IF EXISTS FavoriteProcedures;
 DROP TABLE IF EXISTS BeforeAfterComparisons;
 DROP TABLE IF EXISTS ToothHistoryEvents;
 DROP TABLE IF EXISTS PatientTimelineEvents;
+
+DROP INDEX IF EXISTS IX_PatientImages_PatientId_ToothNumber;
+DROP INDEX IF EXISTS IX_TreatmentPlanItems_TreatmentPlanId_StageOrder;
+ALTER TABLE TreatmentPlanItems DROP COLUMN EstimatedDate;
+ALTER TABLE TreatmentPlanItems DROP COLUMN CompletedAt;
+ALTER TABLE TreatmentPlanItems DROP COLUMN ProgressStatus;
+ALTER TABLE TreatmentPlanItems DROP COLUMN StageOrder;
+
+ALTER TABLE PatientImages DROP COLUMN Category;
+ALTER TABLE PatientImages DROP COLUMN ProcedureId;
 """);
     }
 }

@@ -17,5 +17,6 @@ public class AppointmentExamFee : Migration
 
     protected override void Down(MigrationBuilder migrationBuilder)
     {
+        migrationBuilder.Sql("ALTER TABLE Appointments DROP COLUMN ExamFee;");
     }
 }

@@ -17,5 +17,6 @@ public class DentalChartTreatmentCost : Migration
 
     protected override void Down(MigrationBuilder migrationBuilder)
     {
+        migrationBuilder.Sql("ALTER TABLE DentalToothRecords DROP COLUMN TreatmentCost;");
     }
 }
