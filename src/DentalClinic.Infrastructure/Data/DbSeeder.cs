@@ -2,7 +2,6 @@ using DentalClinic.Domain.Entities;
 using DentalClinic.Domain.Enums;
 using DentalClinic.Infrastructure.Services;
 using Microsoft.EntityFrameworkCore;
-using System.IO;
 
 namespace DentalClinic.Infrastructure.Data;
 
@@ -19,7 +18,7 @@ public static class DbSeeder
         }
 
         await EnsureSchemaCompatibilityAsync(db, cancellationToken);
-        await EnsurePhase3SchemaAsync(db, cancellationToken);
+        await EnsureClinicalExperienceSchemaAsync(db, cancellationToken);
 
         if (!await db.Users.AnyAsync(cancellationToken))
         {
@@ -226,7 +225,7 @@ public static class DbSeeder
         }
     }
 
-    private static async Task EnsurePhase3SchemaAsync(AppDbContext db, CancellationToken cancellationToken)
+    private static async Task EnsureClinicalExperienceSchemaAsync(AppDbContext db, CancellationToken cancellationToken)
     {
         await db.Database.ExecuteSqlRawAsync("""
             CREATE TABLE IF NOT EXISTS PatientTimelineEvents (
