@@ -337,7 +337,7 @@ public sealed class PrescriptionPdfService : IPrescriptionPdfService
 
         var today = DateTime.Today;
         var age = today.Year - birthDate.Year;
-        if (patient.BirthDate.Value.Date > today.AddYears(-age))
+        if (birthDate.Date > today.AddYears(-age))
         {
             age--;
         }
